@@ -56,7 +56,7 @@ namespace VFRegistryToXml2Converter
 
         public static void WriteEntry(string entry)
         {
-            Console.Write(entry.PadRight(Math.Max(Console.WindowWidth-10, 0), ' '));
+            Console.Write(entry.PadRight(Console.IsOutputRedirected ? 0 : Math.Max(Console.WindowWidth-10, 0), ' '));
         }
 
         public static void WriteResult(EntryE type)

@@ -20,6 +20,13 @@ namespace VFRegistryToXml2Converter
         public void CreateVersion2Xml()
         {
             RegistryKey rootKey = Registry.LocalMachine.OpenSubKey(m_RegistryRootKey);
+            if(rootKey == null)
+            {
+                Program.WriteEntry("Opening registry key '" + m_RegistryRootKey + "'");
+                Program.WriteResult(Program.EntryE.Fail);
+                Environment.ExitCode = 1;
+                return;
+            }
             m_XmlWriter = new XmlTextWriter(m_XmlFilePath, null);
             m_XmlWriter.Formatting = Formatting.Indented;
             m_XmlWriter.WriteStartDocument();
@@ -46,7 +53,16 @@ namespace VFRegistryToXml2Converter
                     Program.WriteEntry("Converting property '" + propertyName + "'");
                     m_XmlWriter.WriteStartElement("Property");
                     m_XmlWriter.WriteElementString("Name", propertyName);
-                    m_XmlWriter.WriteElementString("Value", key.GetValue(propertyName).ToString());
+                    object value = key.GetValue(propertyName);
+                    if(value is string[])
+                    {
+                        value = string.Join(Environment.NewLine, (string[])value);
+                    }
+                    else if(value is byte[])
+                    {
+                        value = BitConverter.ToString((byte[])value);
+                    }
+                    m_XmlWriter.WriteElementString("Value", value.ToString());
                     m_XmlWriter.WriteEndElement();
                     Program.WriteResult(Program.EntryE.Ok);
                 }

@@ -48,6 +48,8 @@ namespace VFRegistryToXml2Converter.Tests
                     using (RegistryKey hdmi = rootKey.CreateSubKey("hdmi"))
                     {
                         hdmi.SetValue("Channels", 4, RegistryValueKind.DWord);
+                        hdmi.SetValue("Modes", new[] { "720p", "1080i" }, RegistryValueKind.MultiString);
+                        hdmi.SetValue("Key", new byte[] { 1, 0xAB }, RegistryValueKind.Binary);
                         using (RegistryKey limits = hdmi.CreateSubKey("limits"))
                         {
                             limits.SetValue("Rule", "a<b & c");
@@ -64,10 +66,19 @@ namespace VFRegistryToXml2Converter.Tests
                 Assert.Equal("2.1", root.SelectSingleNode("Property[Name='Version']/Value").InnerText);
                 Assert.Equal("4", root.SelectSingleNode("Folder[@name='hdmi']/Property[Name='Channels']/Value").InnerText);
                 Assert.Equal("a<b & c", root.SelectSingleNode("Folder[@name='hdmi']/Folder[@name='limits']/Property[Name='Rule']/Value").InnerText);
+                Assert.Equal("720p\n1080i", root.SelectSingleNode("Folder[@name='hdmi']/Property[Name='Modes']/Value").InnerText);
+                Assert.Equal("01-AB", root.SelectSingleNode("Folder[@name='hdmi']/Property[Name='Key']/Value").InnerText);
                 Assert.Contains("Finished!", output);
+
+                // A missing root key fails and leaves the setting file as it was.
+                string written = File.ReadAllText(file);
+                Assert.Contains("[FAIL]", Run("-rk", key + @"\Missing", "-path", file));
+                Assert.Equal(1, Environment.ExitCode);
+                Assert.Equal(written, File.ReadAllText(file));
             }
             finally
             {
+                Environment.ExitCode = 0;
                 Registry.LocalMachine.DeleteSubKeyTree(key, false);
                 File.Delete(file);
             }
