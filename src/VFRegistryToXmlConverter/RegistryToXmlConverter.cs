@@ -46,32 +46,30 @@ namespace VFRegistryToXml2Converter
             Program.WriteEntry("Converting folder '" + currentKeyName + "'");
             Program.WriteResult(Program.EntryE.Ok);
 
+            string[] propertyNames = key.GetValueNames();
+            foreach (string propertyName in propertyNames)
             {
-                string[] propertyNames = key.GetValueNames();
-                foreach (string propertyName in propertyNames)
+                Program.WriteEntry("Converting property '" + propertyName + "'");
+                m_XmlWriter.WriteStartElement("Property");
+                m_XmlWriter.WriteElementString("Name", propertyName);
+                object value = key.GetValue(propertyName);
+                if(value is string[])
                 {
-                    Program.WriteEntry("Converting property '" + propertyName + "'");
-                    m_XmlWriter.WriteStartElement("Property");
-                    m_XmlWriter.WriteElementString("Name", propertyName);
-                    object value = key.GetValue(propertyName);
-                    if(value is string[])
-                    {
-                        value = string.Join(Environment.NewLine, (string[])value);
-                    }
-                    else if(value is byte[])
-                    {
-                        value = BitConverter.ToString((byte[])value);
-                    }
-                    m_XmlWriter.WriteElementString("Value", value.ToString());
-                    m_XmlWriter.WriteEndElement();
-                    Program.WriteResult(Program.EntryE.Ok);
+                    value = string.Join(Environment.NewLine, (string[])value);
                 }
+                else if(value is byte[])
+                {
+                    value = BitConverter.ToString((byte[])value);
+                }
+                m_XmlWriter.WriteElementString("Value", value.ToString());
+                m_XmlWriter.WriteEndElement();
+                Program.WriteResult(Program.EntryE.Ok);
+            }
 
-                string[] keyNames = key.GetSubKeyNames();
-                foreach (string keyName in keyNames)
-                {
-                    ConvertRegistryToXml2(key.OpenSubKey(keyName), keyName);
-                }
+            string[] keyNames = key.GetSubKeyNames();
+            foreach (string keyName in keyNames)
+            {
+                ConvertRegistryToXml2(key.OpenSubKey(keyName), keyName);
             }
 
             m_XmlWriter.WriteEndElement();
